@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Game.Pools
+{
+	public interface IGameObjectPool
+	{
+		GameObject Prefab { get; set; }
+
+		void Init();
+	}
+}

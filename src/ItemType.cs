@@ -1,0 +1,10 @@
+namespace Game.Managers
+{
+	public enum ItemType
+	{
+		WEAPON,
+		GRENADES,
+		HEALTH,
+		ARMOR
+	}
+}

@@ -1,0 +1,9 @@
+namespace Game.Managers
+{
+	public enum ItemUnlockType
+	{
+		NORMAL,
+		AD,
+		INAPP
+	}
+}
