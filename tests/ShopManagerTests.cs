@@ -144,7 +144,8 @@ namespace Tests
 			Assert.True(_restarted.CheckBought(ItemType.HEALTH, ItemUnlockType.INAPP));
 			Assert.False(_restarted.CheckBought(ItemType.WEAPON, ItemUnlockType.INAPP));
 			Assert.True(_restarted.NoAds);
-			Assert.Equal("00:59", _restarted.GetTimeLeft(ItemType.WEAPON));
+			// The date is saved to the second, and a second may turn while the shop restarts.
+			Assert.Matches("^00:5[89]$", _restarted.GetTimeLeft(ItemType.WEAPON));
 		}
 	}
 }
