@@ -37,9 +37,11 @@ namespace Game.Managers
 
 		public GameObject Pull(GameObject prefab, bool forceInstantiate = false, bool instantiateIfNone = false)
 		{
+			Transform _parent = _parents.ContainsKey(prefab) ? _parents[prefab] : _poolParent.transform;
+
 			if (forceInstantiate)
 			{
-				return CreateObject(prefab, _parents[prefab]);
+				return CreateObject(prefab, _parent);
 			}
 
 			GameObject _poolObject = null;
@@ -56,7 +58,7 @@ namespace Game.Managers
 
 			if (_poolObject == null && instantiateIfNone)
 			{
-				return CreateObject(prefab, _parents[prefab]);
+				return CreateObject(prefab, _parent);
 			}
 			else
 			{
@@ -137,8 +139,10 @@ namespace Game.Managers
 				}
 			}
 
+			Destroy(_poolParent);
 			_poolParent = null;
 			_poolParent = _poolParent = new GameObject("Pools");
+			_poolParent.transform.parent = gameObject.transform;
 			_prefabsPool = null;
 			_prefabsPool = new Dictionary<GameObject, Queue<GameObject>>();
 			_parents = null;

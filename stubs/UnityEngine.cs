@@ -170,12 +170,16 @@ namespace UnityEngine
 			return _clone;
 		}
 
-		// Takes a GameObject out of the scene: off its parent, and its scripts get no more frames.
+		// Takes a GameObject and its children out of the scene: off its parent, and their scripts get no more frames.
 		public static void Destroy(Object obj)
 		{
 			GameObject _gameObject = obj as GameObject;
 			if (_gameObject != null)
 			{
+				while (_gameObject.transform.childCount > 0)
+				{
+					Destroy(_gameObject.transform.GetChild(0).gameObject);
+				}
 				_gameObject.transform.parent = null;
 				foreach (Component _component in _gameObject.Components)
 				{

@@ -102,13 +102,18 @@ namespace Tests
 
 			Assert.Null(_poolsManager.Pull(_bullet));
 			Assert.Equal(0, GetPool(0).childCount);
+			Assert.Same(_managers.transform.GetChild(0), _poolsManager.Pull(_bullet, true).transform.parent);
 			Transform _grenadePool = GetPool(1);
 			Assert.Equal(1, _grenadePool.childCount);
+			Transform _oldPools = _managers.transform.GetChild(0);
 
 			_poolsManager.ReleasePool();
 
 			Assert.Null(_poolsManager.Pull(_grenade));
 			Assert.Equal(0, _grenadePool.childCount);
+			Assert.Equal(1, _managers.transform.childCount);
+			Assert.NotSame(_oldPools, _managers.transform.GetChild(0));
+			Assert.Same(_managers.transform.GetChild(0), _poolsManager.Pull(_grenade, false, true).transform.parent);
 		}
 	}
 }
