@@ -141,7 +141,7 @@ namespace Game.Managers
 
 			Destroy(_poolParent);
 			_poolParent = null;
-			_poolParent = _poolParent = new GameObject("Pools");
+			_poolParent = new GameObject("Pools");
 			_poolParent.transform.parent = gameObject.transform;
 			_prefabsPool = null;
 			_prefabsPool = new Dictionary<GameObject, Queue<GameObject>>();
@@ -158,7 +158,7 @@ namespace Game.Managers
 
 				if (OnLoadProgress != null)
 				{
-					OnLoadProgress((float)i / (float)_poolPairs.Count);
+					OnLoadProgress((float)i / _poolPairs.Count);
 				}
 				
 				yield return new WaitForEndOfFrame();
@@ -179,7 +179,6 @@ namespace Game.Managers
 				return false;
 			}
 
-			string _poolName = prefab.name;
 			GameObject _parent = new GameObject(prefab.name + "_pool");
 
 			_parents.Add(prefab, _parent.transform);
