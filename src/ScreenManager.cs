@@ -79,7 +79,7 @@ namespace Game.Managers
 			
 			if (_screenControllersDictionary.ContainsKey(_type.Name) == true)
 			{
-				return (T) (object) _screenControllersDictionary[_type.Name];
+				return (T) _screenControllersDictionary[_type.Name];
 			} else {
 				return null;
 			}
