@@ -32,7 +32,7 @@ namespace Game.Managers
 		public void GetResolution()
 		{
 			device = -1;
-			float aspect = (float) Screen.width / (float) Screen.height;
+			float aspect = (float) Screen.width / Screen.height;
 
 			for (int i = 0; i < deviceList.Length; i++)
 			{
@@ -63,12 +63,12 @@ namespace Game.Managers
 				for (int i = 0; i < deviceList.Length; i++)
 				{
 					Device row = deviceList[i];
-					float deviceAspect = (float) row.width / (float) row.height;
+					float deviceAspect = (float) row.width / row.height;
 					checkAspect(aspect, deviceAspect, ref i, ref bestAspectDiff, ref bestIndex);
 
 					if (useForBothLandscapePortrait)
 					{
-						deviceAspect = (float)row.height / (float)row.width;
+						deviceAspect = (float)row.height / row.width;
 						checkAspect(aspect, deviceAspect, ref i, ref bestAspectDiff, ref bestIndex);
 					}
 				}
